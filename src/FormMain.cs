@@ -1549,6 +1549,8 @@ namespace DaltaRia
             this.DataGrid1.Name = "DataGrid1";
             this.DataGrid1.Size = new Size(0xe9, 200);
             this.DataGrid1.TabIndex = 4;
+            this.DataGridTableStyleDoc.MappingName = "DaltaRiaDoc";
+            this.DataGridTableStyleSerial.MappingName = "DaltaRiaSerial";
             this.DataGrid1.TableStyles.Add(this.DataGridTableStyleDoc);
             this.DataGrid1.TableStyles.Add(this.DataGridTableStyleSerial);
             this.DataGridTableStyleDoc.GridColumnStyles.Add(this.DataGridTextBoxColumn1);
