@@ -1033,36 +1033,7 @@ namespace DaltaRia
                     }
                     this.validation = 2;
                 }
-                if (this.langue == "N")
-                {
-                    this.Menu = this.MainMenuN;
-                    this.Page1.Text = "Ingave";
-                    this.Page2.Text = "Lijst";
-                    this.Delete.Text = "Lijn Uitwiss.";
-                    this.DeleteAll.Text = "Alles Uitwiss.";
-                    this.DataGridTextBoxColumn2.HeaderText = "Hoev.";
-                    ((DataGridTextBoxColumn)this.DataGridTextBoxColumn4).HeaderText = "Serienumm.";
-                    this.LabelQ.Text = "Hoev. :";
-                    this.DataGridBrowse1.HeaderText = "Model";
-                    this.DataGridBrowse2.HeaderText = "Sleutel1";
-                    this.DataGridBrowse3.HeaderText = "Sleutel2";
-                    this.DataGridBrowse4.HeaderText = "Sleutel3";
-                }
-                if (this.langue == "E")
-                {
-                    this.Menu = this.MainMenuE;
-                    this.Page1.Text = "Input";
-                    this.Page2.Text = "List";
-                    this.Delete.Text = "Delete Line";
-                    this.DeleteAll.Text = "Delete All";
-                    this.DataGridTextBoxColumn2.HeaderText = "Qty";
-                    ((DataGridTextBoxColumn)this.DataGridTextBoxColumn4).HeaderText = "Serial no"; // serial
-                    this.LabelQ.Text = "Quantity :";
-                    this.DataGridBrowse1.HeaderText = "Descript.";
-                    this.DataGridBrowse2.HeaderText = "Key1";
-                    this.DataGridBrowse3.HeaderText = "Key2";
-                    this.DataGridBrowse4.HeaderText = "Key3";
-                }
+                this.init_langue();
                 this.q.Text = this.qdef;
                 this.modif = false;
                 this.searchmode = 1;
@@ -1140,6 +1111,41 @@ namespace DaltaRia
             this.lastId = "";
             this.ignoreLostFocus = false;
             this.code.Focus();
+        }
+
+        // Menu, tab, button and column titles of cfg language N or E (F is the designed one).
+        private void init_langue()
+        {
+            if (this.langue == "N")
+            {
+                this.Menu = this.MainMenuN;
+                this.Page1.Text = "Ingave";
+                this.Page2.Text = "Lijst";
+                this.Delete.Text = "Lijn Uitwiss.";
+                this.DeleteAll.Text = "Alles Uitwiss.";
+                this.DataGridTextBoxColumn2.HeaderText = "Hoev.";
+                ((DataGridTextBoxColumn)this.DataGridTextBoxColumn4).HeaderText = "Serienumm.";
+                this.LabelQ.Text = "Hoev. :";
+                this.DataGridBrowse1.HeaderText = "Model";
+                this.DataGridBrowse2.HeaderText = "Sleutel1";
+                this.DataGridBrowse3.HeaderText = "Sleutel2";
+                this.DataGridBrowse4.HeaderText = "Sleutel3";
+            }
+            if (this.langue == "E")
+            {
+                this.Menu = this.MainMenuE;
+                this.Page1.Text = "Input";
+                this.Page2.Text = "List";
+                this.Delete.Text = "Delete Line";
+                this.DeleteAll.Text = "Delete All";
+                this.DataGridTextBoxColumn2.HeaderText = "Qty";
+                ((DataGridTextBoxColumn)this.DataGridTextBoxColumn4).HeaderText = "Serial no"; // serial
+                this.LabelQ.Text = "Quantity :";
+                this.DataGridBrowse1.HeaderText = "Descript.";
+                this.DataGridBrowse2.HeaderText = "Key1";
+                this.DataGridBrowse3.HeaderText = "Key2";
+                this.DataGridBrowse4.HeaderText = "Key3";
+            }
         }
 
         private void init_config()

@@ -54,7 +54,7 @@ namespace DaltaRia.Tests
             FormMain form = new FormMain();
             typeof(Form).GetEvent("Load").RemoveEventHandler(form, Delegate.CreateDelegate(typeof(EventHandler), form, "FormMain_Load"));
             Set(form, "langue", langue, "m_appl", "MFACT", "validation", 1, "dataDir", dataDir + "\\",
-                "applDir", AppDomain.CurrentDomain.BaseDirectory, "qdef", "1", "searchmode", (short)1, "decimalchar", '.',
+                "applDir", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/", "qdef", "1", "searchmode", (short)1, "decimalchar", '.',
                 "search_lot", "NON", "free_field", "", "termNo", "000001");
             Set(form, fields);
             Get<TextBox>(form, "q").Text = "1";
