@@ -8,7 +8,7 @@ namespace DaltaRia.Tests
     public class StartTests
     {
         // Job 1: from the program's own start, a cfg whose licence hash (line 11) does not match is refused,
-        // and so is a cfg of another structure; the program goes no further.
+        // and so is a cfg of another structure; the program goes no further. Without DaltaRia.ini the cfg is located.
         [Fact]
         public void StartRefusesACfgThatIsNotValid()
         {
@@ -33,6 +33,14 @@ namespace DaltaRia.Tests
                 typeof(FormMain).Assembly.EntryPoint.Invoke(null, new object[0]);
                 Assert.Equal("Config file structure is not valid !", Harness.Seen[0]);
                 Assert.Equal(2, Harness.Seen.Count);
+
+                // without DaltaRia.ini the cfg is located by the user and its folder written into a new DaltaRia.ini
+                File.Delete(Path.Combine(dir, "DaltaRia.ini"));
+                Harness.Answer(DialogResult.OK, Path.Combine(data, "DaltaRia.cfg"), DialogResult.OK, DialogResult.OK, DialogResult.OK);
+                typeof(FormMain).Assembly.EntryPoint.Invoke(null, new object[0]);
+                Assert.StartsWith("Locate DaltaRia.cfg !\r\nN° Pocket PC : ", Harness.Seen[0]);
+                Assert.Equal("New dataDir = " + data + "\\", Harness.Seen[1]);
+                Assert.Equal(data + "\\", File.ReadAllLines(Path.Combine(dir, "DaltaRia.ini"))[0]);
             }
             finally
             {
