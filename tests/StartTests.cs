@@ -27,6 +27,7 @@ namespace DaltaRia.Tests
                 Harness.Answer(DialogResult.OK, DialogResult.OK);
                 typeof(FormMain).Assembly.EntryPoint.Invoke(null, new object[0]);
                 Assert.Equal(new[] { "Config file content is not valid !", "You have to setup a new config file from Torlevik !" }, Harness.Seen);
+                Assert.Matches("^[0-9]{6}$", File.ReadAllLines("/windows/PocketCe.")[0]);
 
                 File.WriteAllText(Path.Combine(data, "DaltaRia.cfg"), "1\nE\n");
                 Harness.Answer(DialogResult.OK, DialogResult.OK);

@@ -112,17 +112,16 @@ namespace SqlServer
         private static void Send(Stream stream, byte[] data)
         {
             byte id = 1;
-            for (int offset = 0; offset < data.Length || offset == 0; offset += 4088)
+            int offset = 0;
+            do
             {
                 int length = Math.Min(4088, data.Length - offset);
-                bool last = offset + length >= data.Length;
+                bool last = offset + length == data.Length;
                 stream.Write(new byte[] { 0x04, (byte)(last ? 1 : 0), (byte)((length + 8) >> 8), (byte)(length + 8), 0, 0, id++, 0 }, 0, 8);
                 stream.Write(data, offset, length);
-                if (last)
-                {
-                    break;
-                }
+                offset += length;
             }
+            while (offset < data.Length);
         }
 
         // Options: version, encryption not supported, instance matched, thread id, no MARS.
