@@ -280,6 +280,8 @@ namespace DaltaRia
                 this.DataGridTableStyleBrowse.GridColumnStyles[2].MappingName = table.Columns[2].ColumnName;
                 this.DataGridTableStyleBrowse.GridColumnStyles[3].MappingName = table.Columns[3].ColumnName;
                 this.DataGridTableStyleBrowse.GridColumnStyles[4].MappingName = table.Columns[4].ColumnName;
+                this.browse.DataSource = null;
+                this.browse.DataSource = table;
             }
         }
 
@@ -331,6 +333,8 @@ namespace DaltaRia
             {
                 this.DataGridTextBoxColumn4.MappingName = set1.Tables[0].Columns[0].ColumnName;
             }
+            this.DataGrid1.DataSource = null;
+            this.DataGrid1.DataSource = set1.Tables[0];
             this.DataGrid1.Refresh();
             this.Prog.Value = this.Prog.Value + 1;
             this.init_config();

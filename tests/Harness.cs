@@ -20,6 +20,7 @@ namespace DaltaRia.Tests
         // The texts of the message boxes answered since the last call to Answer.
         public static List<string> Seen = new List<string>();
         private static Queue<object> answers = new Queue<object>();
+        [ThreadStatic]
         private static Timer timer;
 
         public static string NewDir()

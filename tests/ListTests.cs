@@ -1,4 +1,5 @@
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -22,6 +23,20 @@ namespace DaltaRia.Tests
         private static DataTable Lines(FormMain form)
         {
             return (DataTable)Harness.Get<DataGrid>(form, "DataGrid1").DataSource;
+        }
+
+        // The List page's grid as drawn shows its first row's cells, not only its grey background.
+        private static bool ShowsLines(FormMain form)
+        {
+            Harness.Get<TabControl>(form, "pageframe").SelectedIndex = 1;
+            Application.DoEvents();
+            DataGrid grid = Harness.Get<DataGrid>(form, "DataGrid1");
+            Rectangle cell = grid.GetCellBounds(0, 0);
+            using (Bitmap bitmap = new Bitmap(grid.Width, grid.Height))
+            {
+                grid.DrawToBitmap(bitmap, new Rectangle(Point.Empty, grid.Size));
+                return bitmap.GetPixel(cell.Right - 3, cell.Top + 3).ToArgb() == SystemColors.Window.ToArgb();
+            }
         }
 
         private static void Add(FormMain form, string code, string q)
@@ -141,6 +156,7 @@ namespace DaltaRia.Tests
             Harness.Click(form, "MenuItem8_Click_1");
             Assert.Equal(new[] { "abc", "def" }, Lines(form).Rows.Cast<DataRow>().Select(r => r[0]));
             Assert.Equal(3m, Lines(form).Rows[0][1]);
+            Assert.True(ShowsLines(form));
             Assert.True(Harness.Get<TabPage>(form, "Page1").Enabled);
 
             Add(form, "ghi", "1");

@@ -1,5 +1,6 @@
 using System.Data;
 using System.Data.SqlServerCe;
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
@@ -33,6 +34,10 @@ namespace DaltaRia.Tests
             Assert.Equal("", Harness.Call(form, "cherche", code.Text));
             Assert.True(browse.Visible);
             Assert.Equal(2, ((DataTable)browse.DataSource).Rows.Count);
+            // The browse grid lays its lines out in its style's columns (the first one 90 px wide, not 75).
+            browse.Size = Harness.Get<DataGrid>(form, "DataGrid1").Size;
+            Rectangle first = browse.GetCellBounds(0, 0);
+            Assert.Equal(0, browse.HitTest(first.Right - 3, first.Top + 3).Column);
             browse.CurrentRowIndex = 1;
             Harness.Click(form, "browse_ok_Click_1");
             Assert.False(browse.Visible);
