@@ -296,11 +296,22 @@ namespace DaltaRia
             reader1.XmlResolver = null;
             this.Prog.Value = this.Prog.Value + 1;
             DataSet set1 = new DataSet();
-            set1.ReadXml(reader1);
+            try
+            {
+                set1.ReadXml(reader1);
+            }
+            catch
+            {
+                set1 = new DataSet();
+            }
             this.Prog.Value = this.Prog.Value + 2;
             reader1.Close();
             stream1.Close();
             this.Prog.Value = this.Prog.Value + 1;
+            if (set1.Tables.Count == 0)
+            {
+                set1.Tables.Add();
+            }
             this.DataGrid1.DataSource = set1.Tables[0];
             if ((set1.Tables[0].TableName != "DaltaRiaDoc") & (set1.Tables[0].TableName != "DaltaRiaSerial"))
             {
@@ -623,6 +634,10 @@ namespace DaltaRia
 
         private void ecrire_xml()
         {
+            if (this.DataGrid1.DataSource == null)
+            {
+                return;
+            }
             this.Update();
             this.Prog.Visible = true;
             this.Prog.Value = this.Prog.Value + 1;
@@ -660,13 +675,12 @@ namespace DaltaRia
         private void nouveau(string le_type)
         {
             this.verif_sauve();
-            this.type = le_type;
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = "*.xml|*.xml";
             if (this.GetPlatformName() != "PocketPC")
             {
                 dialog.InitialDirectory = this.dataDir;
-                if (this.type == "DaltaRiaDoc")
+                if (le_type == "DaltaRiaDoc")
                 {
                     dialog.FileName = "Doc1";
                 }
@@ -675,7 +689,7 @@ namespace DaltaRia
                     dialog.FileName = "Ser1";
                 }
             }
-            else if (this.type == "DaltaRiaDoc")
+            else if (le_type == "DaltaRiaDoc")
             {
                 dialog.FileName = this.dataDir + "Doc1";
             }
@@ -695,6 +709,7 @@ namespace DaltaRia
                     MessageBox.Show(this.iif_langue("Wrong directory !", "Map is ongeldig !", "Répertoire incorrect !") + "\n" + this.JustPath(fileName).ToUpper());
                     return;
                 }
+                this.type = le_type;
                 if (File.Exists(fileName))
                 {
                     File.Delete(fileName);
@@ -1026,7 +1041,7 @@ namespace DaltaRia
                     }
                     try
                     {
-                        this.sdfConn = new SqlCeConnection("data source='" + this.dataDir + "DaltaRia.sdf'; mode=Exclusive;");
+                        this.sdfConn = new SqlCeConnection("data source='" + this.dataDir + this.connString + "'; mode=Exclusive;");
                         this.sdfConn.Open();
                     }
                     catch (SqlCeException exception2)
@@ -1044,7 +1059,7 @@ namespace DaltaRia
                 this.decimalchar = '.';
                 try
                 {
-                    Convert.ToDecimal("1.1");
+                    this.decimalchar = (Convert.ToDecimal("1.1") == 1.1m) ? '.' : ',';
                 }
                 catch
                 {
@@ -1087,7 +1102,7 @@ namespace DaltaRia
                 this.q.SelectAll();
                 return;
             }
-            if ((this.type == "DaltaRiaDoc") & (Convert.ToDecimal(this.q.Text.Replace(".", this.decimalchar.ToString())) == 0m))
+            if ((this.type == "DaltaRiaDoc") && (Convert.ToDecimal(this.q.Text.Replace(".", this.decimalchar.ToString())) == 0m))
             {
                 MessageBox.Show(this.iif_langue("Quantity is null !", "Hoeveelheid is leeg !", "La quantité est nulle !"));
                 this.q.Focus();

@@ -69,7 +69,8 @@ namespace DaltaRia.Tests
             refused.Close();
         }
 
-        // Job 3: File > New > Serial numbers in each menu; the quantity and its buttons are hidden.
+        // Job 3: File > New > Serial numbers in each menu; the quantity and its buttons are hidden. A New cancelled
+        // in its dialog leaves the open list of the other kind as it was: its lines still take a quantity.
         [Fact]
         public void NewSerialList()
         {
@@ -81,6 +82,12 @@ namespace DaltaRia.Tests
                 Assert.False(Harness.Get<TextBox>(form, "q").Visible || Harness.Get<Button>(form, "Plus").Visible || Harness.Get<Button>(form, "Moins").Visible);
                 form.Close();
             }
+            FormMain doc = NewList("F", "MenuItem25_Click_1", "Kept");
+            Harness.Answer(DialogResult.Cancel);
+            Harness.Click(doc, "MenuItem26_Click_1");
+            Add(doc, "abc", "2");
+            Assert.Equal(2m, Lines(doc).Rows[0][1]);
+            doc.Close();
         }
 
         // Job 6: code, quantity (digits and '.' only, + and -, over 627362 and zero refused), Enter adds the line.
@@ -138,11 +145,16 @@ namespace DaltaRia.Tests
         }
 
         // Jobs 4 and 5: a saved list comes back from File > Open with its lines; a file of another structure or
-        // outside the data folder is refused; leaving a modified list (New, Open, closing) asks to save it.
+        // outside the data folder is refused, as is a file that is no list; leaving a modified list (New, Open,
+        // closing) asks to save it. Save with no list open does nothing.
         [Fact]
         public void SaveAndOpenLists()
         {
-            FormMain form = NewList("F", "MenuItem25_Click_1", "Saved");
+            FormMain form = Harness.Form("F", dir);
+            Harness.Click(form, "MenuItem22_Click_1");
+            form.Close();
+
+            form = NewList("F", "MenuItem25_Click_1", "Saved");
             Add(form, "abc", "3");
             Harness.Click(form, "MenuItem22_Click_1");
             Add(form, "def", "4");
@@ -170,6 +182,13 @@ namespace DaltaRia.Tests
             Harness.Click(form, "MenuItem13_Click_1");
             Assert.Equal("Invalid structure !", Harness.Seen.Single());
             Assert.False(Harness.Get<TabPage>(form, "Page1").Enabled || Harness.Get<TabPage>(form, "Page2").Enabled);
+            foreach (string text in new[] { "<DaltaRiaDoc><code>abc", "<root/>" })
+            {
+                File.WriteAllText(Path.Combine(dir, "Other.xml"), text);
+                Harness.Answer(Path.Combine(dir, "Other.xml"), DialogResult.OK);
+                Harness.Click(form, "MenuItem13_Click_1");
+                Assert.Equal("Invalid structure !", Harness.Seen.Single());
+            }
 
             string other = Harness.NewDir();
             File.Copy(Path.Combine(dir, "Saved.xml"), Path.Combine(other, "Saved.xml"));
