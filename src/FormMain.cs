@@ -1059,7 +1059,10 @@ namespace DaltaRia
                 this.decimalchar = '.';
                 try
                 {
-                    this.decimalchar = (Convert.ToDecimal("1.1") == 1.1m) ? '.' : ',';
+                    if (Convert.ToDecimal("1.1") != 1.1m)
+                    {
+                        this.decimalchar = ',';
+                    }
                 }
                 catch
                 {
