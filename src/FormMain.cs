@@ -891,13 +891,13 @@ namespace DaltaRia
             }
 
             double ratio = System.Convert.ToDouble(this.pageframe.Height) / System.Convert.ToDouble(height);
-            this.s_modele.Top = System.Convert.ToInt32((double)(this.s_modele.Top * ratio));
-            this.s_cle1.Top = System.Convert.ToInt32((double)(this.s_cle1.Top * ratio));
-            this.s_cle2.Top = System.Convert.ToInt32((double)(this.s_cle2.Top * ratio));
-            this.s_cle3.Top = System.Convert.ToInt32((double)(this.s_cle3.Top * ratio));
-            this.LabelQ.Top = System.Convert.ToInt32((double)(this.LabelQ.Top * ratio));
-            this.q.Top = System.Convert.ToInt32((double)(this.q.Top * ratio));
-            this.OK.Top = System.Convert.ToInt32((double)(this.OK.Top * ratio));
+            this.s_modele.Top = System.Convert.ToInt32(this.s_modele.Top * ratio);
+            this.s_cle1.Top = System.Convert.ToInt32(this.s_cle1.Top * ratio);
+            this.s_cle2.Top = System.Convert.ToInt32(this.s_cle2.Top * ratio);
+            this.s_cle3.Top = System.Convert.ToInt32(this.s_cle3.Top * ratio);
+            this.LabelQ.Top = System.Convert.ToInt32(this.LabelQ.Top * ratio);
+            this.q.Top = System.Convert.ToInt32(this.q.Top * ratio);
+            this.OK.Top = System.Convert.ToInt32(this.OK.Top * ratio);
             this.browse.Width = this.DataGrid1.Width;
             this.browse.Height = this.DataGrid1.Height;
             this.browse_ok.Left = this.Delete.Left + 12;
@@ -1146,7 +1146,7 @@ namespace DaltaRia
                 this.Delete.Text = "Lijn Uitwiss.";
                 this.DeleteAll.Text = "Alles Uitwiss.";
                 this.DataGridTextBoxColumn2.HeaderText = "Hoev.";
-                ((DataGridTextBoxColumn)this.DataGridTextBoxColumn4).HeaderText = "Serienumm.";
+                this.DataGridTextBoxColumn4.HeaderText = "Serienumm.";
                 this.LabelQ.Text = "Hoev. :";
                 this.DataGridBrowse1.HeaderText = "Model";
                 this.DataGridBrowse2.HeaderText = "Sleutel1";
@@ -1161,7 +1161,7 @@ namespace DaltaRia
                 this.Delete.Text = "Delete Line";
                 this.DeleteAll.Text = "Delete All";
                 this.DataGridTextBoxColumn2.HeaderText = "Qty";
-                ((DataGridTextBoxColumn)this.DataGridTextBoxColumn4).HeaderText = "Serial no"; // serial
+                this.DataGridTextBoxColumn4.HeaderText = "Serial no"; // serial
                 this.LabelQ.Text = "Quantity :";
                 this.DataGridBrowse1.HeaderText = "Descript.";
                 this.DataGridBrowse2.HeaderText = "Key1";
