@@ -320,7 +320,6 @@ namespace DaltaRia
                 MessageBox.Show(this.iif_langue("Invalid structure !", "Structure is ongeldig !", "Structure incorrecte !"));
                 return false;
             }
-            string doc;
             this.type = set1.Tables[0].TableName;
             if (this.type == "DaltaRiaDoc")
             {
@@ -351,15 +350,12 @@ namespace DaltaRia
             this.init_config();
             this.config.Text = this.config.Text + this.iif_langue("XML file :", "XML bestand :", "Fichier XML :") + this.Chr(13) + this.Chr(10);
             this.config.Text = this.config.Text + this.XMLfile + this.Chr(13) + this.Chr(10);
-            doc = this.config.Text;
-            this.config.Text = doc + "NameSpace = " + set1.Tables[0].Namespace + this.Chr(13) + this.Chr(10);
-            doc = this.config.Text;
-            this.config.Text = doc + "TableName = " + set1.Tables[0].TableName + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + "NameSpace = " + set1.Tables[0].Namespace + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + "TableName = " + set1.Tables[0].TableName + this.Chr(13) + this.Chr(10);
             int index1 = 1;
             while (index1 <= set1.Tables[0].Columns.Count)
             {
-                doc = this.config.Text;
-                this.config.Text = doc + set1.Tables[0].Columns[index1 - 1].ColumnName + " = " + set1.Tables[0].Columns[index1 - 1].DataType.ToString() + this.Chr(13) + this.Chr(10);
+                this.config.Text = this.config.Text + set1.Tables[0].Columns[index1 - 1].ColumnName + " = " + set1.Tables[0].Columns[index1 - 1].DataType.ToString() + this.Chr(13) + this.Chr(10);
                 index1++;
             }
             this.LabelQ.Visible = this.type == "DaltaRiaDoc";
@@ -876,11 +872,9 @@ namespace DaltaRia
                 this.browse.Top = this.DataGrid1.Top;
                 this.browse.Left = this.DataGrid1.Left;
                 this.Licence.Top -= 29;
-                Label licence = this.Licence;
-                licence.Left += 2;
+                this.Licence.Left += 2;
                 this.Fichier.Top -= 29;
-                Label fichier = this.Fichier;
-                fichier.Left -= 2;
+                this.Fichier.Left -= 2;
                 this.Prog.Top = this.Prog.Top - 27;
                 this.Prog.Left = this.pageframe.Left;
                 this.Prog.Width = this.pageframe.Width;
@@ -935,8 +929,7 @@ namespace DaltaRia
             }
             if (!File.Exists(this.dataDir + "DaltaRia.cfg"))
             {
-                string[] textArray1 = new string[5] { "Locate DaltaRia.cfg !", this.Chr(13), this.Chr(10), this.iif_langue("Pocket PC no :", "Pocket PC nr : ", "N° Pocket PC : "), this.termNo };
-                MessageBox.Show(string.Concat(textArray1));
+                MessageBox.Show("Locate DaltaRia.cfg !" + this.Chr(13) + this.Chr(10) + this.iif_langue("Pocket PC no :", "Pocket PC nr : ", "N° Pocket PC : ") + this.termNo);
                 OpenFileDialog dialog1 = new OpenFileDialog();
                 dialog1.Filter = "*.cfg|*.cfg";
                 if (dialog1.ShowDialog() != DialogResult.OK)
@@ -951,8 +944,7 @@ namespace DaltaRia
                 }
                 else
                 {
-                    string[] textArray2 = new string[5] { "Data directory not found !", this.Chr(13), this.Chr(10), this.iif_langue("Pocket PC no :", "Pocket PC nr : ", "N° Pocket PC : "), this.termNo };
-                    MessageBox.Show(string.Concat(textArray2));
+                    MessageBox.Show("Data directory not found !" + this.Chr(13) + this.Chr(10) + this.iif_langue("Pocket PC no :", "Pocket PC nr : ", "N° Pocket PC : ") + this.termNo);
                     Application.Exit();
                     return;
                 }
@@ -1010,8 +1002,7 @@ namespace DaltaRia
                     string str2 = this.Mid(this.connString, num2 + 10, (num3 - num2) - 9);
                     string[] textArray3 = new string[] { "CRYPT_KEY_PLACEHOLDER" };
                     string str3 = Api.CryptStr(str2, string.Concat(textArray3));
-                    FormMain main1 = this;
-                    main1.connString = main1.connString + Api.Chr(34) + str3.Replace("'", "").Replace(";", "") + this.ComplSqlPwdDb + Api.Chr(34);
+                    this.connString = this.connString + Api.Chr(34) + str3.Replace("'", "").Replace(";", "") + this.ComplSqlPwdDb + Api.Chr(34);
                     try
                     {
                         this.sqlConn = new SqlConnection(this.connString);
@@ -1173,43 +1164,33 @@ namespace DaltaRia
         private void init_config()
         {
             this.config.Text = "DaltaRia 2.1 for PDA's" + this.Chr(13) + this.Chr(10);
-            TextBox box1 = this.config;
-            box1.Text = box1.Text + "© ZALLAREL sprl - 2004-2010" + this.Chr(13) + this.Chr(10) + this.Chr(13) + this.Chr(10);
-            TextBox box2 = this.config;
-            box2.Text = box2.Text + Environment.OSVersion.ToString() + " (";
-            TextBox box3 = this.config;
-            box3.Text = box3.Text + this.GetPlatformName() + ")" + this.Chr(13) + this.Chr(10);
-            TextBox box4 = this.config;
-            box4.Text = box4.Text + this.iif_langue("Pocket PC no :", "Pocket PC nr : ", "N° Pocket PC : ") + this.termNo + this.Chr(13) + this.Chr(10) + this.Chr(13) + this.Chr(10);
-            TextBox box5 = this.config;
-            box5.Text = box5.Text + this.iif_langue("Items validation :", "Artikelen bevestiging :", "Validation articles :") + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + "© ZALLAREL sprl - 2004-2010" + this.Chr(13) + this.Chr(10) + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + Environment.OSVersion.ToString() + " (";
+            this.config.Text = this.config.Text + this.GetPlatformName() + ")" + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + this.iif_langue("Pocket PC no :", "Pocket PC nr : ", "N° Pocket PC : ") + this.termNo + this.Chr(13) + this.Chr(10) + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + this.iif_langue("Items validation :", "Artikelen bevestiging :", "Validation articles :") + this.Chr(13) + this.Chr(10);
             switch (this.validation)
             {
                 case 2:
                     this.config.Text = this.config.Text + this.iif_langue("Local database = ", "Lokale databank = ", "Database locale = ");
-                    TextBox box6 = this.config;
-                    box6.Text = string.Concat(new object[] { box6.Text, this.dataDir, this.connString, this.Chr(13), this.Chr(10) });
+                    this.config.Text = this.config.Text + this.dataDir + this.connString + this.Chr(13) + this.Chr(10);
                     break;
 
                 case 3:
                     {
                         int length = this.InStr(this.connString, "server=");
                         int num2 = this.InStr(this.connString, ";Connect Timeout");
-                        TextBox box7 = this.config;
-                        box7.Text = string.Concat(new object[] { box7.Text, "SQL Server = ", this.Mid(this.connString, length + 8, (num2 - length) - 7).Replace(";", this.Chr(13) + this.Chr(10)), this.Chr(13), this.Chr(10) });
+                        this.config.Text = this.config.Text + "SQL Server = " + this.Mid(this.connString, length + 8, (num2 - length) - 7).Replace(";", this.Chr(13) + this.Chr(10)) + this.Chr(13) + this.Chr(10);
                         break;
                     }
                 default:
                     {
-                        TextBox box8 = this.config;
-                        box8.Text = box8.Text + this.iif_langue("No validation", "Geen", "Aucune") + this.Chr(13) + this.Chr(10);
+                        this.config.Text = this.config.Text + this.iif_langue("No validation", "Geen", "Aucune") + this.Chr(13) + this.Chr(10);
                         break;
                     }
             }
-            TextBox box9 = this.config;
-            box9.Text = box9.Text + this.Chr(13) + this.Chr(10);
-            TextBox box10 = this.config;
-            box10.Text = box10.Text + "Decimal Char = " + this.decimalchar.ToString() + this.Chr(13) + this.Chr(10) + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + "Decimal Char = " + this.decimalchar.ToString() + this.Chr(13) + this.Chr(10) + this.Chr(13) + this.Chr(10);
         }
 
         private void InitializeComponent()
