@@ -26,7 +26,7 @@ namespace DaltaRia
         private DataGridTableStyle DataGridTableStyleSerial;
         private DataGridTextBoxColumn DataGridTextBoxColumn1;
         private DataGridTextBoxColumn DataGridTextBoxColumn2;
-        private DataGridTextBoxColumn dataGridTextBoxColumn3;
+        private DataGridTextBoxColumn DataGridTextBoxColumn3;
         private DataGridTextBoxColumn DataGridTextBoxColumn4;
         private char decimalchar;
         private string ComplSqlPwdDb;
@@ -640,15 +640,15 @@ namespace DaltaRia
             DataTable dataSource = (DataTable)this.DataGrid1.DataSource;
             DataSet dataSet = dataSource.DataSet;
             this.Prog.Value = this.Prog.Value + 1;
-            FileStream w = new FileStream(this.XMLfile, FileMode.Create);
+            FileStream stream = new FileStream(this.XMLfile, FileMode.Create);
             this.Prog.Value = this.Prog.Value + 1;
-            XmlTextWriter writer2 = new XmlTextWriter(w, Encoding.Unicode);
+            XmlTextWriter writer = new XmlTextWriter(stream, Encoding.Unicode);
             this.Prog.Value = this.Prog.Value + 2;
-            dataSet.WriteXml(writer2, XmlWriteMode.WriteSchema);
+            dataSet.WriteXml(writer, XmlWriteMode.WriteSchema);
             this.Prog.Value = this.Prog.Value + 1;
-            writer2.Close();
+            writer.Close();
             this.Prog.Value = this.Prog.Value + 1;
-            w.Close();
+            stream.Close();
             this.Prog.Visible = false;
             this.Prog.Value = 0;
             this.modif = false;
@@ -997,11 +997,11 @@ namespace DaltaRia
                 this.validation = 1;
                 if ((this.connString != "No Connection") & (this.Mid(this.connString.ToUpper(), this.Len(this.connString) - 3, 4) != ".SDF"))
                 {
-                    int num2 = this.InStr(this.connString, "database=");
-                    int num3 = this.InStr(this.connString, ";Connect Timeout");
-                    string str2 = this.Mid(this.connString, num2 + 10, (num3 - num2) - 9);
+                    int start = this.InStr(this.connString, "database=");
+                    int end = this.InStr(this.connString, ";Connect Timeout");
+                    string database = this.Mid(this.connString, start + 10, (end - start) - 9);
                     string[] textArray3 = new string[] { "CRYPT_KEY_PLACEHOLDER" };
-                    string str3 = Api.CryptStr(str2, string.Concat(textArray3));
+                    string str3 = Api.CryptStr(database, string.Concat(textArray3));
                     this.connString = this.connString + Api.Chr(34) + str3.Replace("'", "").Replace(";", "") + this.ComplSqlPwdDb + Api.Chr(34);
                     try
                     {
@@ -1009,9 +1009,9 @@ namespace DaltaRia
                         this.sqlConn.Open();
                         this.validation = 3;
                     }
-                    catch (SqlException exception1)
+                    catch (SqlException exception)
                     {
-                        MessageBox.Show(exception1.Message);
+                        MessageBox.Show(exception.Message);
                         if (MessageBox.Show(this.iif_langue("Use the local database ?", "Lokale databank gebruiken ?", "Utiliser la database locale ?"), "DaltaRia", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.No)
                         {
                             Application.Exit();
@@ -1035,9 +1035,9 @@ namespace DaltaRia
                         this.sdfConn = new SqlCeConnection("data source='" + this.dataDir + this.connString + "'; mode=Exclusive;");
                         this.sdfConn.Open();
                     }
-                    catch (SqlCeException exception2)
+                    catch (SqlCeException exception)
                     {
-                        MessageBox.Show("Reading DaltaRia.sdf : " + ((exception2.Message == "") ? "Unknown error !" : exception2.Message));
+                        MessageBox.Show("Reading DaltaRia.sdf : " + ((exception.Message == "") ? "Unknown error !" : exception.Message));
                         Application.Exit();
                         return;
                     }
@@ -1178,9 +1178,9 @@ namespace DaltaRia
 
                 case 3:
                     {
-                        int length = this.InStr(this.connString, "server=");
-                        int num2 = this.InStr(this.connString, ";Connect Timeout");
-                        this.config.Text = this.config.Text + "SQL Server = " + this.Mid(this.connString, length + 8, (num2 - length) - 7).Replace(";", this.Chr(13) + this.Chr(10)) + this.Chr(13) + this.Chr(10);
+                        int start = this.InStr(this.connString, "server=");
+                        int end = this.InStr(this.connString, ";Connect Timeout");
+                        this.config.Text = this.config.Text + "SQL Server = " + this.Mid(this.connString, start + 8, (end - start) - 7).Replace(";", this.Chr(13) + this.Chr(10)) + this.Chr(13) + this.Chr(10);
                         break;
                     }
                 default:
@@ -1264,7 +1264,7 @@ namespace DaltaRia
             this.DataGridTableStyleDoc = new DataGridTableStyle();
             this.DataGridTextBoxColumn1 = new DataGridTextBoxColumn();
             this.DataGridTextBoxColumn2 = new DataGridTextBoxColumn();
-            this.dataGridTextBoxColumn3 = new DataGridTextBoxColumn();
+            this.DataGridTextBoxColumn3 = new DataGridTextBoxColumn();
             this.DataGridTableStyleSerial = new DataGridTableStyle();
             this.DataGridTextBoxColumn4 = new DataGridTextBoxColumn();
             this.DeleteAll = new Button();
@@ -1564,7 +1564,7 @@ namespace DaltaRia
             this.DataGrid1.TableStyles.Add(this.DataGridTableStyleSerial);
             this.DataGridTableStyleDoc.GridColumnStyles.Add(this.DataGridTextBoxColumn1);
             this.DataGridTableStyleDoc.GridColumnStyles.Add(this.DataGridTextBoxColumn2);
-            this.DataGridTableStyleDoc.GridColumnStyles.Add(this.dataGridTextBoxColumn3);
+            this.DataGridTableStyleDoc.GridColumnStyles.Add(this.DataGridTextBoxColumn3);
             this.DataGridTextBoxColumn1.Format = "";
             this.DataGridTextBoxColumn1.FormatInfo = null;
             this.DataGridTextBoxColumn1.HeaderText = "Code";
@@ -1573,10 +1573,10 @@ namespace DaltaRia
             this.DataGridTextBoxColumn2.FormatInfo = null;
             this.DataGridTextBoxColumn2.HeaderText = "Qté";
             this.DataGridTextBoxColumn2.Width = 0x2d;
-            this.dataGridTextBoxColumn3.Format = "";
-            this.dataGridTextBoxColumn3.FormatInfo = null;
-            this.dataGridTextBoxColumn3.HeaderText = "Id";
-            this.dataGridTextBoxColumn3.Width = 60;
+            this.DataGridTextBoxColumn3.Format = "";
+            this.DataGridTextBoxColumn3.FormatInfo = null;
+            this.DataGridTextBoxColumn3.HeaderText = "Id";
+            this.DataGridTextBoxColumn3.Width = 60;
 
             this.DataGridTableStyleSerial.GridColumnStyles.Add(this.DataGridTextBoxColumn4);
             this.DataGridTextBoxColumn4.Format = "";
