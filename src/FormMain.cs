@@ -290,44 +290,44 @@ namespace DaltaRia
             this.Update();
             this.Prog.Visible = true;
             this.Prog.Value = this.Prog.Value + 1;
-            FileStream stream1 = new FileStream(this.XMLfile, FileMode.Open);
+            FileStream stream = new FileStream(this.XMLfile, FileMode.Open);
             this.Prog.Value = this.Prog.Value + 2;
-            XmlTextReader reader1 = new XmlTextReader(stream1);
-            reader1.XmlResolver = null;
+            XmlTextReader reader = new XmlTextReader(stream);
+            reader.XmlResolver = null;
             this.Prog.Value = this.Prog.Value + 1;
-            DataSet set1 = new DataSet();
+            DataSet set = new DataSet();
             try
             {
-                set1.ReadXml(reader1);
+                set.ReadXml(reader);
             }
             catch
             {
-                set1 = new DataSet();
+                set = new DataSet();
             }
             this.Prog.Value = this.Prog.Value + 2;
-            reader1.Close();
-            stream1.Close();
+            reader.Close();
+            stream.Close();
             this.Prog.Value = this.Prog.Value + 1;
-            if (set1.Tables.Count == 0)
+            if (set.Tables.Count == 0)
             {
-                set1.Tables.Add();
+                set.Tables.Add();
             }
-            this.DataGrid1.DataSource = set1.Tables[0];
-            if ((set1.Tables[0].TableName != "DaltaRiaDoc") & (set1.Tables[0].TableName != "DaltaRiaSerial"))
+            this.DataGrid1.DataSource = set.Tables[0];
+            if ((set.Tables[0].TableName != "DaltaRiaDoc") & (set.Tables[0].TableName != "DaltaRiaSerial"))
             {
                 this.Prog.Visible = false;
                 this.Prog.Value = 0;
                 MessageBox.Show(this.iif_langue("Invalid structure !", "Structure is ongeldig !", "Structure incorrecte !"));
                 return false;
             }
-            this.type = set1.Tables[0].TableName;
+            this.type = set.Tables[0].TableName;
             if (this.type == "DaltaRiaDoc")
             {
-                this.DataGridTableStyleDoc.MappingName = set1.Tables[0].TableName;
+                this.DataGridTableStyleDoc.MappingName = set.Tables[0].TableName;
             }
             else
             {
-                this.DataGridTableStyleSerial.MappingName = set1.Tables[0].TableName;
+                this.DataGridTableStyleSerial.MappingName = set.Tables[0].TableName;
             }
             this.DataGridTableStyleDoc.GridColumnStyles[0].MappingName = "";
             this.DataGridTableStyleDoc.GridColumnStyles[1].MappingName = "";
@@ -335,28 +335,28 @@ namespace DaltaRia
             this.DataGridTextBoxColumn4.MappingName = "";
             if (this.type == "DaltaRiaDoc")
             {
-                this.DataGridTableStyleDoc.GridColumnStyles[0].MappingName = set1.Tables[0].Columns[0].ColumnName;
-                this.DataGridTableStyleDoc.GridColumnStyles[1].MappingName = set1.Tables[0].Columns[1].ColumnName;
-                this.DataGridTableStyleDoc.GridColumnStyles[2].MappingName = set1.Tables[0].Columns[2].ColumnName;
+                this.DataGridTableStyleDoc.GridColumnStyles[0].MappingName = set.Tables[0].Columns[0].ColumnName;
+                this.DataGridTableStyleDoc.GridColumnStyles[1].MappingName = set.Tables[0].Columns[1].ColumnName;
+                this.DataGridTableStyleDoc.GridColumnStyles[2].MappingName = set.Tables[0].Columns[2].ColumnName;
             }
             else
             {
-                this.DataGridTextBoxColumn4.MappingName = set1.Tables[0].Columns[0].ColumnName;
+                this.DataGridTextBoxColumn4.MappingName = set.Tables[0].Columns[0].ColumnName;
             }
             this.DataGrid1.DataSource = null;
-            this.DataGrid1.DataSource = set1.Tables[0];
+            this.DataGrid1.DataSource = set.Tables[0];
             this.DataGrid1.Refresh();
             this.Prog.Value = this.Prog.Value + 1;
             this.init_config();
             this.config.Text = this.config.Text + this.iif_langue("XML file :", "XML bestand :", "Fichier XML :") + this.Chr(13) + this.Chr(10);
             this.config.Text = this.config.Text + this.XMLfile + this.Chr(13) + this.Chr(10);
-            this.config.Text = this.config.Text + "NameSpace = " + set1.Tables[0].Namespace + this.Chr(13) + this.Chr(10);
-            this.config.Text = this.config.Text + "TableName = " + set1.Tables[0].TableName + this.Chr(13) + this.Chr(10);
-            int index1 = 1;
-            while (index1 <= set1.Tables[0].Columns.Count)
+            this.config.Text = this.config.Text + "NameSpace = " + set.Tables[0].Namespace + this.Chr(13) + this.Chr(10);
+            this.config.Text = this.config.Text + "TableName = " + set.Tables[0].TableName + this.Chr(13) + this.Chr(10);
+            int index = 1;
+            while (index <= set.Tables[0].Columns.Count)
             {
-                this.config.Text = this.config.Text + set1.Tables[0].Columns[index1 - 1].ColumnName + " = " + set1.Tables[0].Columns[index1 - 1].DataType.ToString() + this.Chr(13) + this.Chr(10);
-                index1++;
+                this.config.Text = this.config.Text + set.Tables[0].Columns[index - 1].ColumnName + " = " + set.Tables[0].Columns[index - 1].DataType.ToString() + this.Chr(13) + this.Chr(10);
+                index++;
             }
             this.LabelQ.Visible = this.type == "DaltaRiaDoc";
             this.q.Visible = this.type == "DaltaRiaDoc";
