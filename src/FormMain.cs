@@ -312,7 +312,6 @@ namespace DaltaRia
             {
                 set.Tables.Add();
             }
-            this.DataGrid1.DataSource = set.Tables[0];
             if ((set.Tables[0].TableName != "DaltaRiaDoc") & (set.Tables[0].TableName != "DaltaRiaSerial"))
             {
                 this.Prog.Visible = false;
@@ -343,7 +342,6 @@ namespace DaltaRia
             {
                 this.DataGridTextBoxColumn4.MappingName = set.Tables[0].Columns[0].ColumnName;
             }
-            this.DataGrid1.DataSource = null;
             this.DataGrid1.DataSource = set.Tables[0];
             this.DataGrid1.Refresh();
             this.Prog.Value = this.Prog.Value + 1;

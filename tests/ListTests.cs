@@ -145,8 +145,8 @@ namespace DaltaRia.Tests
         }
 
         // Jobs 4 and 5: a saved list comes back from File > Open with its lines; a file of another structure or
-        // outside the data folder is refused, as is a file that is no list; leaving a modified list (New, Open,
-        // closing) asks to save it. Save with no list open does nothing.
+        // outside the data folder is refused, as is a file that is no list, and a list opened next still shows its
+        // lines; leaving a modified list (New, Open, closing) asks to save it. Save with no list open does nothing.
         [Fact]
         public void SaveAndOpenLists()
         {
@@ -178,6 +178,8 @@ namespace DaltaRia.Tests
 
             File.WriteAllText(Path.Combine(dir, "Other.xml"), "<root><item><a>1</a></item></root>");
             form = Harness.Form("E", dir);
+            Harness.Answer(Path.Combine(dir, "Saved.xml"));
+            Harness.Click(form, "MenuItem13_Click_1");
             Harness.Answer(Path.Combine(dir, "Other.xml"), DialogResult.OK);
             Harness.Click(form, "MenuItem13_Click_1");
             Assert.Equal("Invalid structure !", Harness.Seen.Single());
@@ -189,6 +191,10 @@ namespace DaltaRia.Tests
                 Harness.Click(form, "MenuItem13_Click_1");
                 Assert.Equal("Invalid structure !", Harness.Seen.Single());
             }
+            Harness.Answer(Path.Combine(dir, "Saved.xml"));
+            Harness.Click(form, "MenuItem13_Click_1");
+            Assert.Equal(new[] { "abc", "def" }, Lines(form).Rows.Cast<DataRow>().Select(r => r[0]));
+            Assert.True(ShowsLines(form));
 
             string other = Harness.NewDir();
             File.Copy(Path.Combine(dir, "Saved.xml"), Path.Combine(other, "Saved.xml"));
